@@ -1,0 +1,10 @@
+namespace PelmeTro.Contracts;
+
+/// <summary>
+/// Registry state of a DID document.
+/// </summary>
+public enum DdoStatus
+{
+    Pending,
+    Confirmed
+}

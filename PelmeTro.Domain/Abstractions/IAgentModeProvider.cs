@@ -1,0 +1,8 @@
+namespace PelmeTro.Domain.Abstractions;
+
+/// <summary>
+/// Gives the mode the agent runs in.
+/// </summary>
+public interface IAgentModeProvider
+{
+}
