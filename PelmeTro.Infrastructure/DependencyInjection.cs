@@ -1,6 +1,8 @@
 using PelmeTro.Domain.Abstractions;
 using PelmeTro.Domain.Services;
 using PelmeTro.Infrastructure.Adapters;
+using PelmeTro.Infrastructure.Data;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -37,6 +39,10 @@ public static class DependencyInjection
         // Domain services: Export and Import (scoped).
         services.AddScoped<IExportService, ExportService>();
         services.AddScoped<IImportService, ImportService>();
+
+        // Database: SQLite on the DefaultConnection string; repositories take the factory.
+        services.AddDbContextFactory<PelmeTroDbContext, SimpleDbContextFactory>(
+            options => options.UseSqlite(configuration.GetConnectionString("DefaultConnection")));
 
         // Data layer repositories (scoped).
         services.AddScoped<IAgentRepository, PelmeTro.Infrastructure.Repositories.AgentRepository>();
