@@ -99,7 +99,8 @@ public class AgentRepository : Repository<Agent>, IAgentRepository
 
     /// <summary>
     /// Every form of a URL that should resolve to the same agent: the presented
-    /// form plus its trailing-slash-normalized and explicit-default-port forms.
+    /// form plus its form without a bare "/" (keeping a non-default port) and its
+    /// explicit-port form; for a root URL, both of those also with the trailing "/".
     /// </summary>
     private static IReadOnlyList<string> UrlVariants(string agentUrl)
     {
@@ -109,10 +110,13 @@ public class AgentRepository : Repository<Agent>, IAgentRepository
         if (Uri.TryCreate(agentUrl, UriKind.Absolute, out var u))
         {
             var path = u.AbsolutePath == "/" ? string.Empty : u.AbsolutePath;
-            var bare = $"{u.Scheme}://{u.Host}{path}";
+            var bare = $"{u.Scheme}://{u.Authority}{path}";
             var globalDefault = $"{u.Scheme}://{u.Host}:{u.Port}{path}";
-            if (!variants.Contains(bare)) variants.Add(bare);
-            if (!variants.Contains(globalDefault)) variants.Add(globalDefault);
+            var forms = path.Length == 0
+                ? new[] { bare, globalDefault, bare + "/", globalDefault + "/" }
+                : new[] { bare, globalDefault };
+            foreach (var form in forms)
+                if (!variants.Contains(form)) variants.Add(form);
         }
         return variants;
     }
