@@ -8,9 +8,10 @@ public class DesignTimeDbContextFactory : IDesignTimeDbContextFactory<PelmeTroDb
     public PelmeTroDbContext CreateDbContext(string[] args)
     {
         var optionsBuilder = new DbContextOptionsBuilder<PelmeTroDbContext>();
-        // Walks three levels up from the build output directory to reach the solution root; if the
-        // tree is shallower it falls back to the current directory.
-        var solutionRoot = Directory.GetParent(AppContext.BaseDirectory)?.Parent?.Parent?.Parent?.FullName
+        // AppContext.BaseDirectory ends with a separator, so GetParent gives the output directory
+        // itself (bin/Debug/net10.0); four more levels up reach the solution root. If the tree is
+        // shallower it falls back to the current directory.
+        var solutionRoot = Directory.GetParent(AppContext.BaseDirectory)?.Parent?.Parent?.Parent?.Parent?.FullName
                            ?? ".";
         var dbPath = Path.Combine(solutionRoot, "PelmeTro.Infrastructure", "pelmetro_dev.db");
         var connectionString = $"Data Source={dbPath}";
