@@ -48,6 +48,7 @@ public class AgentRepositoryTests
         var proxies = host.Get<IProxyRepository>();
         var messages = host.Get<IMessageRepository>();
         var agent = TestHost.NewAgent("Alice");
+        (agent.WebsiteUrl, agent.Ddo) = ("https://alice.example/site", new DdoModel { Did = agent.Did });
         await agents.AddAsync(agent);
         await proxies.AddAsync(new ProxyAgent { AgentId = agent.Id, AgentUrl = "https://bob.example/" });
         var start = new DateTime(2026, 1, 1, 0, 0, 0, DateTimeKind.Utc);
@@ -55,8 +56,9 @@ public class AgentRepositoryTests
             await messages.AddAsync(new MailboxMessage { AgentId = agent.Id, Content = $"m{i}", SentAt = start.AddHours(i) });
 
         Assert.Single((await agents.GetWithProxiesAsync(agent.Id))!.Proxies);
-        Assert.Equal(["m2", "m1"],
-            (await agents.GetWithMessagesAsync(agent.Id, skip: 1, take: 2))!.Messages.Select(m => m.Content));
+        var paged = (await agents.GetWithMessagesAsync(agent.Id, skip: 1, take: 2))!;
+        Assert.Equal(["m2", "m1"], paged.Messages.Select(m => m.Content));
+        Assert.Equal((agent.WebsiteUrl, agent.DdoJson), (paged.WebsiteUrl, paged.DdoJson));
         var export = await agents.GetExportDataAsync(agent.Id);
         Assert.Equal((1, 4), (export!.Proxies.Count, export.Messages.Count));
 

@@ -164,9 +164,11 @@ public class AgentRepository : Repository<Agent>, IAgentRepository
                 Did = a.Did,
                 Type = a.Type,
                 PublicKey = a.PublicKey,
+                WebsiteUrl = a.WebsiteUrl,
                 PrivateKeyEncrypted = a.PrivateKeyEncrypted,
                 CybercardJson = a.CybercardJson,
                 SettingsJson = a.SettingsJson,
+                DdoJson = a.DdoJson,
                 CreatedAt = a.CreatedAt,
                 UpdatedAt = a.UpdatedAt,
                 Messages = a.Messages
