@@ -111,10 +111,10 @@ public class AgentRepository : Repository<Agent>, IAgentRepository
         {
             var path = u.AbsolutePath == "/" ? string.Empty : u.AbsolutePath;
             var bare = $"{u.Scheme}://{u.Authority}{path}";
-            var globalDefault = $"{u.Scheme}://{u.Host}:{u.Port}{path}";
+            var explicitPort = $"{u.Scheme}://{u.Host}:{u.Port}{path}";
             var forms = path.Length == 0
-                ? new[] { bare, globalDefault, bare + "/", globalDefault + "/" }
-                : new[] { bare, globalDefault };
+                ? new[] { bare, explicitPort, bare + "/", explicitPort + "/" }
+                : new[] { bare, explicitPort };
             foreach (var form in forms)
                 if (!variants.Contains(form)) variants.Add(form);
         }
