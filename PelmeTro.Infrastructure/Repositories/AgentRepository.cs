@@ -153,7 +153,7 @@ public class AgentRepository : Repository<Agent>, IAgentRepository
         // The projection builds a new Agent, so Proxies are left empty. Skip and take page only
         // the messages, newest SentAt first. For example, skip 100 and take 100 give messages
         // 101–200.
-        var agent = await context.Set<Agent>()
+        return await context.Set<Agent>()
             .Include(a => a.Messages)
             .Where(a => a.Id == id)
             .Select(a => new Agent
@@ -178,8 +178,6 @@ public class AgentRepository : Repository<Agent>, IAgentRepository
                     .ToList()
             })
             .FirstOrDefaultAsync(cancellationToken);
-
-        return agent;
     }
 
     /// <summary>
