@@ -15,7 +15,7 @@ public sealed class DataStoreStub : IDataStore
     /// with its own name in the message.
     /// </summary>
     private static NotSupportedException NotReady(string member) => new(
-        $"IDataStore.{member}: адаптер хранилища ещё не реализован (следующая сессия). " +
+        $"IDataStore.{member}: адаптер хранилища ещё не реализован. " +
         "Автономный режим продолжает использовать существующие репозитории.");
 
     /// <summary>

@@ -14,7 +14,7 @@ public sealed class DidRegistryStub : IDidRegistry
     /// message.
     /// </summary>
     private static NotSupportedException NotReady(string member) => new(
-        $"IDidRegistry.{member}: адаптер реестра DID ещё не реализован (следующая сессия). " +
+        $"IDidRegistry.{member}: адаптер реестра DID ещё не реализован. " +
         "Публикация DDO появится вместе с реестром/хабом.");
 
     /// <summary>

@@ -15,6 +15,6 @@ public sealed class NotificationSenderStub : INotificationSender
     /// </summary>
     public Task<bool> SendNotificationAsync(AgentNotification notification, CancellationToken cancellationToken = default)
         => throw new NotSupportedException(
-            "INotificationSender.SendNotificationAsync: адаптер доставки уведомлений ещё не реализован (следующая сессия). " +
+            "INotificationSender.SendNotificationAsync: адаптер доставки уведомлений ещё не реализован. " +
             "Автономный режим использует существующие A2A/SignalR-сервисы.");
 }

@@ -15,6 +15,6 @@ public sealed class RequestHandlerStub : IRequestHandler
     /// </summary>
     public Task<AgentRequestResult> HandleRequestAsync(IncomingRequest request, CancellationToken cancellationToken = default)
         => throw new NotSupportedException(
-            "IRequestHandler.HandleRequestAsync: адаптер обработки входящих запросов ещё не реализован (следующая сессия). " +
+            "IRequestHandler.HandleRequestAsync: адаптер обработки входящих запросов ещё не реализован. " +
             "Маршрутизация остаётся на HTTP-контроллерах.");
 }
